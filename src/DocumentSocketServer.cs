@@ -162,7 +162,7 @@ public class DocumentSocketServer
         {
             var server = new WebSocketServer(IPAddress.Loopback, 25566);
         
-            server.AddWebSocketService<DocumentExtension>("");
+            server.AddWebSocketService<DocumentExtension>("/");
             server.Log.Output = (data, _) => ApplicationLog.WriteDebug(new Exception(data.ToString()));
         
             server.Start();

@@ -1,3 +1,5 @@
+using System.Net.WebSockets;
+using System.Text;
 using Finkit.ManicTime.Shared.Plugins;
 using ManicTime.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 
@@ -29,12 +31,79 @@ public class PluginTests
         Assert.Equal(ApplicationStatus.Active, Status("silent", 1));
     }
 
+    [Fact]
+    public async Task WebPageReport_GivesItsDocumentAndPrivateStatus()
+    {
+        await Send("""{"ProcessName":"firefox","ProcessId":4242,"Url":"https://example.org/a","Title":"A","IsPrivate":true}""");
+
+        var document = Document("firefox", 4242);
+        Assert.Equal(("example.org", "https://example.org/a", "http", "A"),
+            (document.DocumentGroupName, document.DocumentName, document.DocumentType, document.Title));
+        Assert.Equal(ApplicationStatus.Private, Status("firefox", 4242));
+    }
+
+    [Fact]
+    public async Task TypedReport_NamesAndGroupsItsDocument()
+    {
+        await Send(
+            """{"ProcessId":1,"DocumentType":"pdf","Document":"/home/a/report.pdf"}""",
+            """{"ProcessId":2,"DocumentType":"pdf","Document":"/home/a/report.pdf","DocumentName":"Report","DocumentGroup":"Work"}""",
+            """{"ProcessId":3,"DocumentType":"text","Document":"notes"}""");
+
+        Assert.Equal(("report.pdf", "/home/a/report.pdf", "pdf"), NameAndGroup(1));
+        Assert.Equal(("Work", "Report", "pdf"), NameAndGroup(2));
+        Assert.Equal(("notes", "notes", "text"), NameAndGroup(3));
+    }
+
+    [Fact]
+    public async Task ReportWithoutProcessId_IsFoundByProcessNameAndChromeAlias()
+    {
+        await Send(
+            """{"ProcessName":"Opera","Url":"https://opera.example/"}""",
+            """{"ProcessName":"chrome","Url":"https://chrome.example/"}""");
+
+        Assert.Equal("opera.example", Document("opera", 7).DocumentGroupName);
+        Assert.Equal("chrome.example", Document("chromium-browser", 8).DocumentGroupName);
+    }
+
+    [Fact]
+    public async Task ReportsWithoutDocumentOrPrivacy_AndNonJson_GiveNoDocumentAndActive()
+    {
+        await Send("not json", """{"ProcessId":5,"Title":"Empty"}""", """{"ProcessId":6,"Url":"https://example.org/"}""");
+
+        Assert.Null(Document("x", 5));
+        Assert.NotNull(Document("x", 6));
+        Assert.Equal(ApplicationStatus.Active, Status("x", 6));
+    }
+
+    /// <summary>
+    /// Send the messages over one connection, then a marker; return once the marker has arrived.
+    /// </summary>
+    private async Task Send(params string[] messages)
+    {
+        using var socket = new ClientWebSocket();
+        await socket.ConnectAsync(new Uri("ws://127.0.0.1:25566/"), CancellationToken.None);
+        foreach (var message in messages.Append($$"""{"ProcessId":{{Marker}},"Url":"http://marker/"}"""))
+            await socket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, CancellationToken.None);
+        for (var i = 0; i < 100 && Document("marker", Marker) == null; i++)
+            await Task.Delay(50);
+        Assert.NotNull(Document("marker", Marker));
+        await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+    }
+
     private DocumentInfo Document(string processName, int processId) =>
         _documents.GetDocument(new ApplicationInfo { ProcessName = processName, ProcessId = processId });
+
+    private (string, string, string) NameAndGroup(int processId)
+    {
+        var document = Document("x", processId);
+        return (document.DocumentGroupName, document.DocumentName, document.DocumentType);
+    }
 
     private ApplicationStatus? Status(string processName, int processId) =>
         _status.GetApplicationStatus(new ActiveProcess { ProcessName = processName, ProcessId = processId }, IntPtr.Zero);
 
+    private const int Marker = 99999;
     private readonly IDocumentRetreiver _documents;
     private readonly IApplicationStatusProvider _status;
 }
