@@ -69,10 +69,11 @@ public class PluginTests
     [Fact]
     public async Task ReportsWithoutDocumentOrPrivacy_AndNonJson_GiveNoDocumentAndActive()
     {
-        await Send("not json", """{"ProcessId":5,"Title":"Empty"}""", """{"ProcessId":6,"Url":"https://example.org/"}""");
+        await Send("not json", """{"ProcessId":5,"Title":"Empty","IsPrivate":false}""", """{"ProcessId":6,"Url":"https://example.org/"}""");
 
         Assert.Null(Document("x", 5));
         Assert.NotNull(Document("x", 6));
+        Assert.Equal(ApplicationStatus.Active, Status("x", 5));
         Assert.Equal(ApplicationStatus.Active, Status("x", 6));
     }
 
@@ -83,6 +84,7 @@ public class PluginTests
     {
         using var socket = new ClientWebSocket();
         await socket.ConnectAsync(new Uri("ws://127.0.0.1:25566/"), CancellationToken.None);
+        await Task.Delay(100); // websocket-sharp drops a connection whose first message comes while it opens the session
         foreach (var message in messages.Append($$"""{"ProcessId":{{Marker}},"Url":"http://marker/"}"""))
             await socket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, CancellationToken.None);
         for (var i = 0; i < 100 && Document("marker", Marker) == null; i++)
