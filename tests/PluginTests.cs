@@ -50,9 +50,9 @@ public class PluginTests
             """{"ProcessId":2,"DocumentType":"pdf","Document":"/home/a/report.pdf","DocumentName":"Report","DocumentGroup":"Work"}""",
             """{"ProcessId":3,"DocumentType":"text","Document":"notes"}""");
 
-        Assert.Equal(("report.pdf", "/home/a/report.pdf", "pdf"), NameAndGroup(1));
-        Assert.Equal(("Work", "Report", "pdf"), NameAndGroup(2));
-        Assert.Equal(("notes", "notes", "text"), NameAndGroup(3));
+        Assert.Equal(("report.pdf", "/home/a/report.pdf", "pdf"), GroupNameAndType(1));
+        Assert.Equal(("Work", "Report", "pdf"), GroupNameAndType(2));
+        Assert.Equal(("notes", "notes", "text"), GroupNameAndType(3));
     }
 
     [Fact]
@@ -96,7 +96,7 @@ public class PluginTests
     private DocumentInfo Document(string processName, int processId) =>
         _documents.GetDocument(new ApplicationInfo { ProcessName = processName, ProcessId = processId });
 
-    private (string, string, string) NameAndGroup(int processId)
+    private (string, string, string) GroupNameAndType(int processId)
     {
         var document = Document("x", processId);
         return (document.DocumentGroupName, document.DocumentName, document.DocumentType);
