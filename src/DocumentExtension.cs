@@ -15,6 +15,9 @@ public class DocumentExtension : WebSocketBehavior
     public DocumentExtension()
     {
         IgnoreExtensions = true;
+        // A web page sends its own origin; a browser extension sends its extension's, another local program none.
+        OriginValidator = origin => origin == null
+            || (Uri.TryCreate(origin, UriKind.Absolute, out var uri) && uri.Scheme.EndsWith("-extension"));
     }
 
     /// <inheritdoc/>

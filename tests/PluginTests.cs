@@ -77,13 +77,19 @@ public class PluginTests
         Assert.Equal(ApplicationStatus.Active, Status("x", 6));
     }
 
+    [Fact]
+    public async Task WebPageConnection_IsRefused_OneWithoutOriginIsNot()
+    {
+        await Assert.ThrowsAsync<WebSocketException>(() => Connect("https://page.example"));
+        (await Connect(null)).Dispose();
+    }
+
     /// <summary>
     /// Send the messages over one connection, then a marker; return once the marker has arrived.
     /// </summary>
     private async Task Send(params string[] messages)
     {
-        using var socket = new ClientWebSocket();
-        await socket.ConnectAsync(new Uri("ws://127.0.0.1:25566/"), CancellationToken.None);
+        using var socket = await Connect("moz-extension://test");
         await Task.Delay(100); // websocket-sharp drops a connection whose first message comes while it opens the session
         foreach (var message in messages.Append($$"""{"ProcessId":{{Marker}},"Url":"http://marker/"}"""))
             await socket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, CancellationToken.None);
@@ -91,6 +97,18 @@ public class PluginTests
             await Task.Delay(50);
         Assert.NotNull(Document("marker", Marker));
         await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+    }
+
+    /// <summary>
+    /// Connect to the server, sending the origin where one is given, as a browser does.
+    /// </summary>
+    private static async Task<ClientWebSocket> Connect(string origin)
+    {
+        var socket = new ClientWebSocket();
+        if (origin != null)
+            socket.Options.SetRequestHeader("Origin", origin);
+        await socket.ConnectAsync(new Uri("ws://127.0.0.1:25566/"), CancellationToken.None);
+        return socket;
     }
 
     private DocumentInfo Document(string processName, int processId) =>
