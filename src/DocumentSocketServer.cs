@@ -20,9 +20,7 @@ public class DocumentSocketServer
     public DocumentSocketServer()
     {
         var maxCacheSize = default(int?);
-        var cacheTimeout = default(TimeSpan?);
-
-        cacheTimeout = TimeSpan.FromMinutes(15);
+        var cacheTimeout = TimeSpan.FromMinutes(15);
         DocumentCacheByProcessName = new LruCache<string, BrowserMessage>(maxSize: maxCacheSize,
             expirationTimeout: cacheTimeout);
         DocumentCacheById = new LruCache<int?, BrowserMessage>(maxSize: maxCacheSize, expirationTimeout: cacheTimeout);
