@@ -94,15 +94,15 @@ public class DocumentSocketServer
     /// <summary>
     /// Get the document name for the specified document and document type.
     /// </summary>
-    private static string GetDocumentName(string documentName, string documentType)
+    private static string GetDocumentName(string document, string documentType)
     {
         if (documentType == "http")
         {
-            var uri = UrlHelper.ExtractUrl(documentName);
+            var uri = UrlHelper.ExtractUrl(document);
             return uri?.ToString();
         }
 
-        return documentName;
+        return document;
     }
 
     /// <summary>
